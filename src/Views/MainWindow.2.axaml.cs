@@ -267,11 +267,11 @@ namespace DelaunayTriangulation.Views
             scene.Children.Add(sceneContent);
 
             var scale = new ScaleTransform();
-            scale.Bind(ScaleTransform.ScaleXProperty, new Binding("Zoom"), sceneContent);
-            scale.Bind(ScaleTransform.ScaleYProperty, new Binding("Zoom"), sceneContent);
+            scale.Bind(ScaleTransform.ScaleXProperty, new Binding("DataContext.Zoom") { Source = sceneContent });
+            scale.Bind(ScaleTransform.ScaleYProperty, new Binding("DataContext.Zoom") { Source = sceneContent });
             var translate = new TranslateTransform();
-            translate.Bind(TranslateTransform.XProperty, new Binding("OffsetX"), sceneContent);
-            translate.Bind(TranslateTransform.YProperty, new Binding("OffsetY"), sceneContent);
+            translate.Bind(TranslateTransform.XProperty, new Binding("DataContext.OffsetX") { Source = sceneContent });
+            translate.Bind(TranslateTransform.YProperty, new Binding("DataContext.OffsetY") { Source = sceneContent });
             var transforms = new TransformGroup();
             transforms.Children.Add(scale);
             transforms.Children.Add(translate);

@@ -1,5 +1,6 @@
 #nullable disable
 namespace DelaunayTriangulation.Views {
+    using global::System;
     using global::Avalonia;
     using global::Avalonia.Controls;
     using global::Avalonia.Controls.Shapes;
@@ -13,6 +14,17 @@ namespace DelaunayTriangulation.Views {
     /// MainWindow
     /// </summary>
     public partial class MainWindow : Window {
+
+        internal Canvas Scene;
+
+        internal Canvas SceneContent;
+
+        private void InitializeComponent() {
+            _InitializeComponent(null, this);
+            var nameScope = NameScope.GetNameScope(this);
+            Scene = nameScope.Find<Canvas>("Scene");
+            SceneContent = nameScope.Find<Canvas>("SceneContent");
+        }
 
         private static object CreateEmptyStringIntConverter() {
             return new EmptyStringIntConverter();
@@ -72,6 +84,76 @@ namespace DelaunayTriangulation.Views {
             transform.Bind(TranslateTransform.YProperty, new Binding("Top"));
             ellipse.RenderTransform = transform;
             return ellipse;
+        }
+
+        private static Ellipse CreatePointDot() {
+            var ellipse = new Ellipse();
+            ellipse.Width = 6D;
+            ellipse.Height = 6D;
+            ellipse.Margin = new Thickness(-3D);
+            var fill = new SolidColorBrush();
+            fill.Bind(SolidColorBrush.ColorProperty, new Binding("DataContext.Color") { Source = ellipse });
+            ellipse.Fill = fill;
+            var transform = new TranslateTransform();
+            transform.Bind(TranslateTransform.XProperty, new Binding("DataContext.X") { Source = ellipse });
+            transform.Bind(TranslateTransform.YProperty, new Binding("DataContext.Y") { Source = ellipse });
+            ellipse.RenderTransform = transform;
+            return ellipse;
+        }
+
+        private static Polygon CreateTriangleOutline() {
+            var polygon = new Polygon();
+            polygon.Bind(Polygon.PointsProperty, new Binding("Points"));
+            polygon.Stroke = new ImmutableSolidColorBrush(4278239231u);
+            polygon.StrokeThickness = 1D;
+            return polygon;
+        }
+
+        private static class XamlClosure_1 {
+
+            public static object Build_1(IServiceProvider serviceProvider) {
+                return CreateEmptyStringIntConverter();
+            }
+
+            public static object Build_2(IServiceProvider serviceProvider) {
+                return CreateLayerCanvas("EdgesVisible");
+            }
+
+            public static object Build_3(IServiceProvider serviceProvider) {
+                return CreateTriangleEdge();
+            }
+
+            public static object Build_4(IServiceProvider serviceProvider) {
+                return CreateCircumcircleCanvas();
+            }
+
+            public static object Build_5(IServiceProvider serviceProvider) {
+                return CreateCircumcircle();
+            }
+
+            public static object Build_6(IServiceProvider serviceProvider) {
+                return CreateVoronoiCanvas();
+            }
+
+            public static object Build_7(IServiceProvider serviceProvider) {
+                return CreateVoronoiEdge();
+            }
+
+            public static object Build_8(IServiceProvider serviceProvider) {
+                return CreatePointCanvas();
+            }
+
+            public static object Build_9(IServiceProvider serviceProvider) {
+                return CreatePointDot();
+            }
+
+            public static object Build_10(IServiceProvider serviceProvider) {
+                return CreateTriangulationCanvas();
+            }
+
+            public static object Build_11(IServiceProvider serviceProvider) {
+                return CreateTriangleOutline();
+            }
         }
     }
 }

@@ -1,0 +1,24 @@
+using System;
+using System.Globalization;
+using Avalonia.Data;
+using Avalonia.Data.Converters;
+
+namespace DelaunayTriangulation.Models;
+
+/// <summary>
+/// Shows an int? setting as text; an empty text converts back to null.
+/// </summary>
+public class EmptyStringIntConverter : IValueConverter
+{
+    public object? Convert(object? value, Type targetType, object? parameter, CultureInfo culture)
+        => value?.ToString();
+
+    public object? ConvertBack(object? value, Type targetType, object? parameter, CultureInfo culture)
+    {
+        if (string.IsNullOrWhiteSpace(value as string))
+            return null;
+        return int.TryParse((string)value!, NumberStyles.Integer, culture, out int number)
+            ? number
+            : BindingOperations.DoNothing;
+    }
+}

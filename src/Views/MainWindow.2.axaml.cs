@@ -182,7 +182,7 @@ namespace DelaunayTriangulation.Views
 
             var pointCountPanel = new StackPanel { Orientation = Orientation.Vertical };
             pointCountPanel.Children.Add(CreateLabel("Maximal Point Count"));
-            pointCountPanel.Children.Add(CreateSliderRow("MaxPointCount", 20, 200, 1m));
+            pointCountPanel.Children.Add(CreateSliderRow("PointCount", 20, 200, 1m));
             settingsStack.Children.Add(CreateCard(pointCountPanel));
 
             var pointDistancePanel = new StackPanel { Orientation = Orientation.Vertical };
@@ -192,31 +192,31 @@ namespace DelaunayTriangulation.Views
 
             var speedPanel = new StackPanel { Orientation = Orientation.Vertical };
             speedPanel.Children.Add(CreateLabel("Genearation Speed"));
-            speedPanel.Children.Add(CreateSliderRow("GenerationSpeed", 0, 1000, 0m));
+            speedPanel.Children.Add(CreateSliderRow("GenerationDelay", 0, 1000, 0m));
             settingsStack.Children.Add(CreateCard(speedPanel));
 
             var visualsPanel = new StackPanel { Orientation = Orientation.Vertical };
             visualsPanel.Children.Add(CreateLabel("Enabled Visuals:"));
             visualsPanel.Children.Add(CreateToggleRow(
-                CreateToggle<CheckBox>("Points", "ShowPoints"),
-                CreateToggle<CheckBox>("Convex Hull", "ShowConvexHull")));
+                CreateToggle<CheckBox>("Points", "PointsVisible"),
+                CreateToggle<CheckBox>("Convex Hull", "EdgesVisible")));
             visualsPanel.Children.Add(CreateToggleRow(
-                CreateToggle<CheckBox>("Circles", "ShowCircles"),
-                CreateToggle<CheckBox>("Triangles", "ShowTriangles")));
+                CreateToggle<CheckBox>("Circles", "CirclesVisible"),
+                CreateToggle<CheckBox>("Triangles", "TrianglesVisible")));
             visualsPanel.Children.Add(CreateToggleRow(
-                CreateToggle<CheckBox>("Voronoi", "ShowVoronoi")));
+                CreateToggle<CheckBox>("Voronoi", "VoronoiVisible")));
             settingsStack.Children.Add(CreateCard(visualsPanel));
 
             var algorithmPanel = new StackPanel { Orientation = Orientation.Vertical };
             algorithmPanel.Children.Add(CreateLabel("Used Algorithm:"));
             algorithmPanel.Children.Add(CreateToggleRow(
-                CreateAlgorithmOption("Connect Points", "UseConnectPoints"),
-                CreateAlgorithmOption("ConnectPointsV2", "UseConnectPointsV2")));
+                CreateAlgorithmOption("Connect Points", "DoConnectPoints"),
+                CreateAlgorithmOption("ConnectPointsV2", "DoConnectPointsV2")));
             algorithmPanel.Children.Add(CreateToggleRow(
-                CreateAlgorithmOption("Nearest Triangle", "UseNearestTriangle"),
-                CreateAlgorithmOption("BowyerWatson", "UseBowyerWatson")));
+                CreateAlgorithmOption("Nearest Triangle", "DoNearestTriangle"),
+                CreateAlgorithmOption("BowyerWatson", "DoBowyerWatson")));
             algorithmPanel.Children.Add(CreateToggleRow(
-                CreateAlgorithmOption("Delaunay (Delaunator)", "UseDelaunator")));
+                CreateAlgorithmOption("Delaunay (Delaunator)", "DoDelaunayLib")));
             settingsStack.Children.Add(CreateCard(algorithmPanel));
 
             var generateButton = new Button
@@ -270,8 +270,8 @@ namespace DelaunayTriangulation.Views
             scale.Bind(ScaleTransform.ScaleXProperty, new Binding("DataContext.Zoom") { Source = sceneContent });
             scale.Bind(ScaleTransform.ScaleYProperty, new Binding("DataContext.Zoom") { Source = sceneContent });
             var translate = new TranslateTransform();
-            translate.Bind(TranslateTransform.XProperty, new Binding("DataContext.OffsetX") { Source = sceneContent });
-            translate.Bind(TranslateTransform.YProperty, new Binding("DataContext.OffsetY") { Source = sceneContent });
+            translate.Bind(TranslateTransform.XProperty, new Binding("DataContext.PanX") { Source = sceneContent });
+            translate.Bind(TranslateTransform.YProperty, new Binding("DataContext.PanY") { Source = sceneContent });
             var transforms = new TransformGroup();
             transforms.Children.Add(scale);
             transforms.Children.Add(translate);
@@ -300,7 +300,7 @@ namespace DelaunayTriangulation.Views
                 () => XamlClosure_1.Build_4(serviceProvider),
                 new FuncDataTemplate<Models.Geometries.Circle>((_, _) => (Control)XamlClosure_1.Build_5(serviceProvider))));
             sceneContent.Children.Add(CreateLayer(
-                "VoronoiEdges",
+                "VoronoiDiagram",
                 () => XamlClosure_1.Build_6(serviceProvider),
                 new FuncDataTemplate<Models.Geometries.Edge>((_, _) => (Control)XamlClosure_1.Build_7(serviceProvider))));
             sceneContent.Children.Add(CreateLayer(

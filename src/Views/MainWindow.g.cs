@@ -37,19 +37,19 @@ namespace DelaunayTriangulation.Views {
         }
 
         private static Canvas CreateTriangulationCanvas() {
-            return CreateLayerCanvas("ShowTriangulation");
+            return CreateLayerCanvas("TrianglesVisible");
         }
 
         private static Canvas CreateCircumcircleCanvas() {
-            return CreateLayerCanvas("ShowCircumcircles");
+            return CreateLayerCanvas("CirclesVisible");
         }
 
         private static Canvas CreateVoronoiCanvas() {
-            return CreateLayerCanvas("ShowVoronoi");
+            return CreateLayerCanvas("VoronoiVisible");
         }
 
         private static Canvas CreatePointCanvas() {
-            return CreateLayerCanvas("ShowPoints");
+            return CreateLayerCanvas("PointsVisible");
         }
 
         private static Line CreateEdgeLine(uint color) {
@@ -58,10 +58,6 @@ namespace DelaunayTriangulation.Views {
             line.Bind(Line.EndPointProperty, new Binding("End"));
             line.Stroke = new ImmutableSolidColorBrush(color);
             line.StrokeThickness = 2D;
-            var transform = new TranslateTransform();
-            transform.Bind(TranslateTransform.XProperty, new Binding("Start"));
-            transform.Bind(TranslateTransform.YProperty, new Binding("End"));
-            line.RenderTransform = transform;
             return line;
         }
 
@@ -80,8 +76,8 @@ namespace DelaunayTriangulation.Views {
             ellipse.Bind(Layoutable.WidthProperty, new Binding("Diameter"));
             ellipse.Bind(Layoutable.HeightProperty, new Binding("Diameter"));
             var transform = new TranslateTransform();
-            transform.Bind(TranslateTransform.XProperty, new Binding("Left"));
-            transform.Bind(TranslateTransform.YProperty, new Binding("Top"));
+            transform.Bind(TranslateTransform.XProperty, new Binding("DataContext.Left") { Source = ellipse });
+            transform.Bind(TranslateTransform.YProperty, new Binding("DataContext.Top") { Source = ellipse });
             ellipse.RenderTransform = transform;
             return ellipse;
         }

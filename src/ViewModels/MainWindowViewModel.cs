@@ -202,7 +202,7 @@ public partial class MainWindowViewModel : ViewModelBase
         // Starts the grey level at 255 - count and raises it by one for each accepted point, so
         // with 20 points the shades run from 235 up toward 255.
         byte c = (byte)(255 - count);
-        var col = new Avalonia.Media.Color(c, c, c, 255);
+        var col = new Avalonia.Media.Color(255, c, c, c);
 
         var list = new List<Point>();
         int errorCounter = 0;
@@ -224,7 +224,7 @@ public partial class MainWindowViewModel : ViewModelBase
             {
                 newPoint.Color = col;
                 c++;
-                col = new Avalonia.Media.Color(c, c, c, 255);
+                col = new Avalonia.Media.Color(255, c, c, c);
                 list.Add(newPoint);
                 errorCounter = 0;
             }
@@ -268,14 +268,13 @@ public partial class MainWindowViewModel : ViewModelBase
         while (toConnect.Count > 0)
         {
             ct.ThrowIfCancellationRequested();
-            // The candidate set includes the current point until it is removed below.
+            // Each point is removed once visited, and the walk moves to the nearest remaining
+            // point.
+            toConnect.Remove(point);
             Point? nearest = toConnect.MinBy(x => PointDistance(point, x));
             if (nearest == null) break;
 
             ConnectPoint(point, nearest);
-            // Each point is removed once visited, and the walk moves to the nearest remaining
-            // point.
-            toConnect.Remove(point);
             point = nearest;
             await DelayAsync(ct);
         }

@@ -21,10 +21,10 @@ public interface IPoint
 /// <summary>
 /// A plain <see cref="IPoint"/>.
 /// </summary>
-public struct Point(double x, double y) : IPoint
+public class Point(double x, double y) : IPoint
 {
-    public double X { get; set; } = x;
-    public double Y { get; set; } = y;
+    public double X { get; } = x;
+    public double Y { get; } = y;
 }
 
 /// <summary>

@@ -15,9 +15,9 @@ public class EmptyStringIntConverter : IValueConverter
 
     public object? ConvertBack(object? value, Type targetType, object? parameter, CultureInfo culture)
     {
-        if (string.IsNullOrWhiteSpace(value as string))
+        if (value is not string text || string.IsNullOrWhiteSpace(text))
             return null;
-        return int.TryParse((string)value!, NumberStyles.Integer, culture, out int number)
+        return int.TryParse(text, NumberStyles.Integer, culture, out int number)
             ? number
             : BindingOperations.DoNothing;
     }

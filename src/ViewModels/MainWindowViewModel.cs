@@ -166,7 +166,10 @@ public partial class MainWindowViewModel : ViewModelBase
 
         double dx = maxX - minX;
         double dy = maxY - minY;
-        double deltaMax = Math.Max(dx, dy);
+        // Scaled far out: a corner inside the circumcircle of three input points would take that
+        // hull triangle away when the corners' triangles are dropped at the end, and this far out
+        // only the circle of a near-flat sliver reaches one.
+        double deltaMax = Math.Max(dx, dy) * 10000;
 
         double midX = (minX + maxX) * 0.5;
         double midY = (minY + maxY) * 0.5;

@@ -143,9 +143,11 @@ public class GenerationTests
     [Fact]
     public async Task BowyerWatson_DelaunayWithCirclesHullAndVoronoi()
     {
-        var vm = await GenerateAsync(vm => vm.DoBowyerWatson = true);
+        var vm = await GenerateAsync(vm => vm.DoBowyerWatson = true, pointCount: 200);
 
         AssertDelaunay(vm);
+        // The triangles fill the convex hull, none along it lost (doubled areas, to half a pixel).
+        Assert.Equal(Math.Abs(vm.Edges.Sum(e => Cross(default, e.Start, e.End))), vm.Triangles.Sum(t => Math.Abs(Cross(t.X, t.Y, t.Z))), 1.0);
         Assert.Equal(vm.Triangles.Count, vm.Circles.Count);
         AssertConvexHull(vm);
         Assert.NotEmpty(vm.VoronoiDiagram);

@@ -22,7 +22,7 @@ namespace DelaunayTriangulation.Views
         /// Builds the window tree; later scene layers draw on top, and zoom is applied before the
         /// unscaled pan offset.
         /// </summary>
-        private static void _InitializeComponent(IServiceProvider serviceProvider, MainWindow rootObject)
+        private static void _InitializeComponent(MainWindow rootObject)
         {
             var nameScope = new NameScope();
             IBrush white = new ImmutableSolidColorBrush(0xFFFFFFFFu);
@@ -46,7 +46,7 @@ namespace DelaunayTriangulation.Views
             rootObject.MinWidth = 1200;
             rootObject.MinHeight = 700;
 
-            ((ResourceDictionary)rootObject.Resources).AddDeferred("EmptyStringIntConverter", _ => XamlClosure_1.Build_1(serviceProvider));
+            ((ResourceDictionary)rootObject.Resources).AddDeferred("EmptyStringIntConverter", _ => CreateEmptyStringIntConverter());
 
             var innerCard = new Style(x => x.OfType<Border>().Class("InnerCard"));
             innerCard.Setters.Add(new Setter(Border.CornerRadiusProperty, new CornerRadius(7.5)));
@@ -277,12 +277,12 @@ namespace DelaunayTriangulation.Views
             transforms.Children.Add(translate);
             sceneContent.RenderTransform = transforms;
 
-            ItemsControl CreateLayer(string itemsPath, Func<object> buildPanel, IDataTemplate itemTemplate)
+            ItemsControl CreateLayer(string itemsPath, Func<Panel> buildPanel, IDataTemplate itemTemplate)
             {
                 var layer = new ItemsControl
                 {
                     IsHitTestVisible = false,
-                    ItemsPanel = new FuncTemplate<Panel>(() => (Panel)buildPanel()),
+                    ItemsPanel = new FuncTemplate<Panel>(buildPanel),
                     ItemTemplate = itemTemplate
                 };
                 layer.Bind(ItemsControl.ItemsSourceProperty, new Binding(itemsPath));
@@ -293,24 +293,24 @@ namespace DelaunayTriangulation.Views
 
             sceneContent.Children.Add(CreateLayer(
                 "Edges",
-                () => XamlClosure_1.Build_2(serviceProvider),
-                new FuncDataTemplate<Models.Geometries.Edge>((_, _) => (Control)XamlClosure_1.Build_3(serviceProvider))));
+                () => CreateLayerCanvas("EdgesVisible"),
+                new FuncDataTemplate<Models.Geometries.Edge>((_, _) => CreateTriangleEdge())));
             sceneContent.Children.Add(CreateLayer(
                 "Circles",
-                () => XamlClosure_1.Build_4(serviceProvider),
-                new FuncDataTemplate<Models.Geometries.Circle>((_, _) => (Control)XamlClosure_1.Build_5(serviceProvider))));
+                CreateCircumcircleCanvas,
+                new FuncDataTemplate<Models.Geometries.Circle>((_, _) => CreateCircumcircle())));
             sceneContent.Children.Add(CreateLayer(
                 "VoronoiDiagram",
-                () => XamlClosure_1.Build_6(serviceProvider),
-                new FuncDataTemplate<Models.Geometries.Edge>((_, _) => (Control)XamlClosure_1.Build_7(serviceProvider))));
+                CreateVoronoiCanvas,
+                new FuncDataTemplate<Models.Geometries.Edge>((_, _) => CreateVoronoiEdge())));
             sceneContent.Children.Add(CreateLayer(
                 "Points",
-                () => XamlClosure_1.Build_8(serviceProvider),
-                new FuncDataTemplate<Models.Geometries.Point>((_, _) => (Control)XamlClosure_1.Build_9(serviceProvider))));
+                CreatePointCanvas,
+                new FuncDataTemplate<Models.Geometries.Point>((_, _) => CreatePointDot())));
             sceneContent.Children.Add(CreateLayer(
                 "Triangles",
-                () => XamlClosure_1.Build_10(serviceProvider),
-                new FuncDataTemplate<Models.Geometries.Triangle>((_, _) => (Control)XamlClosure_1.Build_11(serviceProvider))));
+                CreateTriangulationCanvas,
+                new FuncDataTemplate<Models.Geometries.Triangle>((_, _) => CreateTriangleOutline())));
 
             NameScope.SetNameScope(rootObject, nameScope);
             nameScope.Complete();

@@ -1,6 +1,5 @@
 #nullable disable
 namespace DelaunayTriangulation.Views {
-    using global::System;
     using global::Avalonia;
     using global::Avalonia.Controls;
     using global::Avalonia.Controls.Shapes;
@@ -20,7 +19,7 @@ namespace DelaunayTriangulation.Views {
         internal Canvas SceneContent;
 
         private void InitializeComponent() {
-            _InitializeComponent(null, this);
+            _InitializeComponent(this);
             var nameScope = NameScope.GetNameScope(this);
             Scene = nameScope.Find<Canvas>("Scene");
             SceneContent = nameScope.Find<Canvas>("SceneContent");
@@ -103,53 +102,6 @@ namespace DelaunayTriangulation.Views {
             polygon.Stroke = new ImmutableSolidColorBrush(4278239231u);
             polygon.StrokeThickness = 1D;
             return polygon;
-        }
-
-        private static class XamlClosure_1 {
-
-            public static object Build_1(IServiceProvider serviceProvider) {
-                return CreateEmptyStringIntConverter();
-            }
-
-            public static object Build_2(IServiceProvider serviceProvider) {
-                return CreateLayerCanvas("EdgesVisible");
-            }
-
-            public static object Build_3(IServiceProvider serviceProvider) {
-                return CreateTriangleEdge();
-            }
-
-            public static object Build_4(IServiceProvider serviceProvider) {
-                return CreateCircumcircleCanvas();
-            }
-
-            public static object Build_5(IServiceProvider serviceProvider) {
-                return CreateCircumcircle();
-            }
-
-            public static object Build_6(IServiceProvider serviceProvider) {
-                return CreateVoronoiCanvas();
-            }
-
-            public static object Build_7(IServiceProvider serviceProvider) {
-                return CreateVoronoiEdge();
-            }
-
-            public static object Build_8(IServiceProvider serviceProvider) {
-                return CreatePointCanvas();
-            }
-
-            public static object Build_9(IServiceProvider serviceProvider) {
-                return CreatePointDot();
-            }
-
-            public static object Build_10(IServiceProvider serviceProvider) {
-                return CreateTriangulationCanvas();
-            }
-
-            public static object Build_11(IServiceProvider serviceProvider) {
-                return CreateTriangleOutline();
-            }
         }
     }
 }

@@ -25,7 +25,7 @@ namespace DelaunayTriangulation.Views
         private static void _InitializeComponent(MainWindow rootObject)
         {
             var nameScope = new NameScope();
-            IBrush white = new ImmutableSolidColorBrush(0xFFFFFFFFu);
+            IBrush white = new ImmutableSolidColorBrush(Colors.White);
             const RoutingStrategies handlerRoutes = RoutingStrategies.Direct | RoutingStrategies.Bubble;
 
             rootObject.Icon = new WindowIcon(AssetLoader.Open(new Uri("avares://DelaunayTriangulation/Assets/avalonia-logo.ico")));
@@ -40,7 +40,7 @@ namespace DelaunayTriangulation.Views
                 WindowTransparencyLevel.Blur,
                 WindowTransparencyLevel.Transparent
             };
-            rootObject.Background = new ImmutableSolidColorBrush(0x00FFFFFFu);
+            rootObject.Background = new ImmutableSolidColorBrush(Colors.Transparent);
             rootObject.Bind(WidthProperty, new Binding("Width") { Mode = BindingMode.TwoWay });
             rootObject.Bind(HeightProperty, new Binding("Height") { Mode = BindingMode.TwoWay });
             rootObject.MinWidth = 1200;
@@ -137,7 +137,7 @@ namespace DelaunayTriangulation.Views
             {
                 HorizontalAlignment = HorizontalAlignment.Center,
                 VerticalAlignment = VerticalAlignment.Center,
-                Background = new ImmutableSolidColorBrush(0x00FFFFFFu),
+                Background = new ImmutableSolidColorBrush(Colors.Transparent),
                 Foreground = white,
                 Text = "Delaunay Triangulation - Alex Example"
             };

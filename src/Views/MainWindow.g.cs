@@ -51,27 +51,27 @@ namespace DelaunayTriangulation.Views {
             return CreateLayerCanvas("PointsVisible");
         }
 
-        private static Line CreateEdgeLine(uint color) {
+        private static Line CreateEdgeLine(Color color) {
             var line = new Line();
             line.Bind(Line.StartPointProperty, new Binding("Start"));
             line.Bind(Line.EndPointProperty, new Binding("End"));
             line.Stroke = new ImmutableSolidColorBrush(color);
-            line.StrokeThickness = 2D;
+            line.StrokeThickness = 2;
             return line;
         }
 
         private static Line CreateTriangleEdge() {
-            return CreateEdgeLine(4289593135u);
+            return CreateEdgeLine(Colors.GreenYellow);
         }
 
         private static Line CreateVoronoiEdge() {
-            return CreateEdgeLine(4294937600u);
+            return CreateEdgeLine(Colors.DarkOrange);
         }
 
         private static Ellipse CreateCircumcircle() {
             var ellipse = new Ellipse();
-            ellipse.Stroke = new ImmutableSolidColorBrush(4287245282u);
-            ellipse.StrokeThickness = 1.5D;
+            ellipse.Stroke = new ImmutableSolidColorBrush(Colors.BlueViolet);
+            ellipse.StrokeThickness = 1.5;
             ellipse.Bind(Layoutable.WidthProperty, new Binding("Diameter"));
             ellipse.Bind(Layoutable.HeightProperty, new Binding("Diameter"));
             var transform = new TranslateTransform();
@@ -83,9 +83,9 @@ namespace DelaunayTriangulation.Views {
 
         private static Ellipse CreatePointDot() {
             var ellipse = new Ellipse();
-            ellipse.Width = 6D;
-            ellipse.Height = 6D;
-            ellipse.Margin = new Thickness(-3D);
+            ellipse.Width = 6;
+            ellipse.Height = 6;
+            ellipse.Margin = new Thickness(-3);
             var fill = new SolidColorBrush();
             fill.Bind(SolidColorBrush.ColorProperty, new Binding("DataContext.Color") { Source = ellipse });
             ellipse.Fill = fill;
@@ -99,8 +99,8 @@ namespace DelaunayTriangulation.Views {
         private static Polygon CreateTriangleOutline() {
             var polygon = new Polygon();
             polygon.Bind(Polygon.PointsProperty, new Binding("Points"));
-            polygon.Stroke = new ImmutableSolidColorBrush(4278239231u);
-            polygon.StrokeThickness = 1D;
+            polygon.Stroke = new ImmutableSolidColorBrush(Colors.DeepSkyBlue);
+            polygon.StrokeThickness = 1;
             return polygon;
         }
     }

@@ -691,15 +691,15 @@ public partial class MainWindowViewModel : ViewModelBase
 
 
         // Voronoi Diagram
-        var voroniCells = delaunay.GetVoronoiCells();
-        foreach (var voroniCell in voroniCells)
+        var voronoiCells = delaunay.GetVoronoiCells();
+        foreach (var voronoiCell in voronoiCells)
         {
             ct.ThrowIfCancellationRequested();
-            var p1 = voroniCell.Points[0];
+            var p1 = voronoiCell.Points[0];
 
-            for (int i = 1; i < voroniCell.Points.Length; ++i)
+            for (int i = 1; i < voronoiCell.Points.Length; ++i)
             {
-                var p2 = voroniCell.Points[i];
+                var p2 = voronoiCell.Points[i];
                 VoronoiDiagram.Add(new Edge(p1.X, p1.Y, p2.X, p2.Y));
                 // The radius is the distance from this Voronoi vertex to the nearest input point.
                 // A circle is added for every cell edge, so a shared vertex can be added more than
